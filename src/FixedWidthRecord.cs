@@ -168,7 +168,7 @@ namespace SimpleFixedWidthParser {
         public override int GetHashCode() {
             var str = "";
             foreach (dynamic column in Columns) {
-                str += column.Key + column.Value.ToString();
+                str += column.Key + column.Value?.ToString();
             }
             return str.GetHashCode();
         }
