@@ -104,7 +104,7 @@ namespace SimpleFixedWidthParser {
         public void Read() {
             string[] lines = File.ReadAllLines(fileName);
             for (int i = 0; i < lines.Length; i++) {
-                bool isHeader = !String.IsNullOrEmpty(HeaderLead) && lines[i].StartsWith(HeaderLead);
+                bool isHeader = !String.IsNullOrEmpty(HeaderLead) && lines[i].StartsWith(HeaderLead, StringComparison.Ordinal);
                 FixedWidthRecord record = isHeader ? header : NewRecord();
                 string line = isHeader ? lines[i].Substring(HeaderLead.Length) : lines[i];
                 try {
@@ -154,8 +154,9 @@ namespace SimpleFixedWidthParser {
 
         private static string[] Cut(FixedWidthRecord record, string line) {
             int[] lengths = record.Columns.Select(col => (int)((dynamic)col).Length).ToArray();
-            if (line.Length != lengths.Sum()) {
-                throw new FixedWidthNonConformingRecordException("ERROR: length " + line.Length + " is not the record's length " + lengths.Sum());
+            int width = lengths.Sum();
+            if (line.Length != width) {
+                throw new FixedWidthNonConformingRecordException("ERROR: length " + line.Length + " is not the record's length " + width);
             }
             string[] fields = new string[lengths.Length];
             for (int i = 0, start = 0; i < lengths.Length; start += lengths[i], i++) {
