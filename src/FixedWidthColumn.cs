@@ -43,13 +43,13 @@ namespace SimpleFixedWidthParser
 
             // A value that cannot be converted throws from ChangeType here, for example "abc" to
             // int, rather than returning false.
-            T valueC = Convert.ChangeType(value, ColumnType);
+            T convertedValue = Convert.ChangeType(value, ColumnType);
 
-            if (ColumnType==valueC.GetType())
+            if (ColumnType==convertedValue.GetType())
                 {
                 message = "Successfully set value";
                 valueSet = true;
-                this.value = valueC;
+                this.value = convertedValue;
                 return true;
                 }
             else
