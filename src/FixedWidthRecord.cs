@@ -80,9 +80,8 @@ namespace SimpleFixedWidthParser {
             // return false, which makes the dynamic binder throw at the call site.
             var cols = Columns.Where(col => ((((dynamic)col).Key == binder.Name.ToLower()))).ToList();
             if(cols.Count == 1) {
-                var col = cols.First();
                 foreach(dynamic column in Columns) {
-                    if(((dynamic)column).Key.ToLower() == binder.Name.ToLower()) {
+                    if(column.Key.ToLower() == binder.Name.ToLower()) {
                         // A value the column cannot accept becomes an ArgumentException carrying
                         // the column's own message, not a false return.
                         if (!column.TrySetValue(value, out message)) {
@@ -152,9 +151,9 @@ namespace SimpleFixedWidthParser {
             if (record.Columns.Count != this.Columns.Count) return false;
             // same number of columns, check if each column is the same - first one breaks check
             for (int i = 0; i < this.Columns.Count; i++) {
-                dynamic eitherCol = this.Columns[i];
+                dynamic thisCol = this.Columns[i];
                 dynamic otherCol = record.Columns[i];
-                if (!eitherCol.Equals(otherCol)) return false;
+                if (!thisCol.Equals(otherCol)) return false;
             }
             // else all is good
             return true;
